@@ -107,7 +107,7 @@ namespace Belveza.Forms {
             get { return m_hookedGridView != null ? m_hookedGridView.OptionsSelection.MultiSelect : false; }
             set {
                 if (m_hookedGridView != null) {
-                    m_hookedGridView.OptionsSelection.MultiSelect = true;
+                    m_hookedGridView.OptionsSelection.MultiSelect = value;
                     m_hookedGridView.OptionsSelection.MultiSelectMode = GridMultiSelectMode.CheckBoxRowSelect;
                 }
             }

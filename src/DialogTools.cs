@@ -15,7 +15,6 @@ using DevExpress.XtraEditors;
 using System.Xml;
 using System.Runtime.Versioning;
 
-using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Belveza.Forms
 {
@@ -450,8 +449,6 @@ namespace Belveza.Forms
                     imgRect.Height = (int)((double)img.Height / (double)img.Width * (double)imgRect.Width);
                 else
                     imgRect.Width = (int)((double)img.Width / (double)img.Height * (double)imgRect.Height);
-
-                pdoc.DefaultPageSettings.Landscape = imgRect.Width > imgRect.Height;
 
                 // Centring uses the paper size rather than the margin box, so the image sits in
                 // the middle of the whole sheet.
@@ -941,6 +938,8 @@ namespace Belveza.Forms
 
             int LogicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.VERTRES);
             int PhysicalScreenHeight = GetDeviceCaps(desktop, (int)DeviceCap.DESKTOPVERTRES);
+            g.ReleaseHdc(desktop);
+            g.Dispose();
 
             float ScreenScalingFactor = (float)PhysicalScreenHeight / (float)LogicalScreenHeight;
 

@@ -7,14 +7,12 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Repository;
-using DevExpress.XtraEditors.ViewInfo;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using System.Collections;
 using DevExpress.XtraGrid.Views.Card;
 using DevExpress.XtraGrid.Views.Base;
-using DevExpress.XtraEditors.Filtering;
 using DevExpress.Xpo;
 
 

@@ -59,9 +59,9 @@ namespace Belveza.Forms
             m_gridView.OptionsBehavior.Editable = false;
             m_gridView.DoubleClick += (s, e) => ShowDetails();
 
+            panel.Controls.Add(grid);
             panel.Controls.Add(toolbar);
             panel.Controls.Add(footer);
-            panel.Controls.Add(grid);
             Controls.Add(panel);
 
             Shown += (s, e) => RefreshList();

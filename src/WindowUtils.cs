@@ -17,6 +17,26 @@ namespace Belveza.Forms
         public const int SWP_NOSIZE = 0x0001;
         public const int FLAGS = SWP_NOMOVE | SWP_NOSIZE;
 
+        public enum SetPos
+        {
+            HWND_TOPMOST = -1,
+            HWND_NOTOPMOST = -2,
+            SWP_NOSIZE = 0x0001,
+            SWP_NOMOVE = 0x0002
+        }
+
+        public enum Spi
+        {
+            SPI_GETFOREGROUNDLOCKTIMEOUT = 0x2000,
+            SPI_SETFOREGROUNDLOCKTIMEOUT = 0x2001
+        }
+
+        public enum Spif
+        {
+            SPIF_UPDATEINIFILE = 0x01,
+            SPIF_SENDCHANGE = 0x02
+        }
+
         [DllImport("user32")]
         public static extern int BringWindowToTop(IntPtr hwnd);
 

@@ -1,4 +1,3 @@
-using DevExpress.Data.Async;
 using DevExpress.Utils;
 using DevExpress.Utils.CommonDialogs;
 using DevExpress.XtraBars;
@@ -157,6 +156,8 @@ namespace Belveza.Forms.ControlBuilder
                             if (referenceList != null)
                                 break;
                         }
+                        if (referenceList != null)
+                            break;
                     }
                 }
 
@@ -629,6 +630,7 @@ namespace Belveza.Forms.ControlBuilder
 
                             if (dataEditorAttr.LabelLocation != EditorLabelLocation.Default)
                                 labelLocation = dataEditorAttr.LabelLocation;
+                            editorType = dataEditorAttr.EditorType;
 
                             if (dataEditorAttr.DataSource != null)
                                 isDataSourceEditor = true;

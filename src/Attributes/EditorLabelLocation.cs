@@ -1,0 +1,11 @@
+namespace Belveza.Forms.Attributes
+{
+    public enum EditorLabelLocation
+    {
+        Default,
+        Left,
+        Right,
+        Top,
+        Bottom
+    }
+}

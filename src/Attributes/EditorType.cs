@@ -1,0 +1,11 @@
+namespace Belveza.Forms.Attributes
+{
+    public enum EditorType
+    {
+        Default,
+        Memo,
+        MemoEx,
+        Password,
+        Color
+    }
+}

@@ -1,0 +1,10 @@
+namespace Belveza.Forms.ControlBuilder
+{
+    /// <summary>
+    /// An action named by a DataActionAttribute.
+    /// </summary>
+    public interface IDataAction
+    {
+        void Execute(object context);
+    }
+}
