@@ -43,7 +43,7 @@ namespace Belveza.Forms {
         protected override void OnShown(EventArgs e) {
             base.OnShown(e);
             // OnShown runs once per form, so the menu is attached only once.
-            DialogTools.AttachGridControlContextMenu(this.gridControl1);            
+            DialogTools.AttachGridControlContextMenu(m_hookedGridControl);            
         }
 
         [Browsable(false), DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]               

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Belveza.Forms.Attributes;
 using Belveza.Forms.ControlBuilder;
 using Belveza.Forms.Schema;
+using DevExpress.Utils;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Ribbon;
 using DevExpress.XtraEditors;
@@ -102,7 +103,7 @@ namespace Belveza.Forms.Tests
 
         readonly WinFormsControlBuilder builder = new WinFormsControlBuilder();
 
-        static List<EditorMapping> Install(WinFormsControlBuilder b, Form form, LayoutControlGroup group, object obj, EditorLabelLocation loc = EditorLabelLocation.Default)
+        List<EditorMapping> Install(Form form, LayoutControlGroup group, object obj, EditorLabelLocation loc = EditorLabelLocation.Default)
         {
             if (group.Parent == null)
             {
@@ -111,7 +112,7 @@ namespace Belveza.Forms.Tests
                 form.Size = new Size(600, 500);
                 form.Show();
             }
-            return b.InstallEditors(group, obj, true, loc);
+            return builder.InstallEditors(group, obj, true, loc);
         }
 
         static BaseEdit Editor(List<EditorMapping> map, string name) => map.Single(m => m.Property.Name == name).Editor;
@@ -120,6 +121,8 @@ namespace Belveza.Forms.Tests
         {
             Ui.All<Button>(edit).First(b => b.Tag is EditorButton eb && eb.Kind == kind).PerformClick();
         }
+
+        static Locations LabelAt(List<EditorMapping> map, string name) => ((LayoutControlItem)Editor(map, name).Parent).TextLocation;
 
         static ToolStripItem RibbonButton(RibbonPageGroup g, string caption)
         {
@@ -174,7 +177,7 @@ namespace Belveza.Forms.Tests
             using (var form = new Form())
             {
                 var group = new LayoutControlGroup();
-                var map = Install(builder, form, group, doc);
+                var map = Install(form, group, doc);
                 Assert.Equal(new[] { "Name", "Active", "Shape", "Due", "Note" }, map.Select(m => m.Property.Name));
                 Assert.IsType<TextEdit>(Editor(map, "Name"));
                 Assert.IsType<CheckEdit>(Editor(map, "Active"));
@@ -197,7 +200,7 @@ namespace Belveza.Forms.Tests
         {
             using (var form = new Form())
             {
-                var map = Install(builder, form, new LayoutControlGroup(), new Kinds());
+                var map = Install(form, new LayoutControlGroup(), new Kinds());
                 var secret = Assert.IsType<TextEdit>(Editor(map, "Secret"));
                 Assert.True(secret.Properties.UseSystemPasswordChar);
                 Assert.IsType<ColorPickEdit>(Editor(map, "Shade"));
@@ -220,14 +223,12 @@ namespace Belveza.Forms.Tests
             using (var form = new Form())
             {
                 var group = new LayoutControlGroup();
-                var map = Install(builder, form, group, new Labels());
-                Assert.Equal(DevExpress.Utils.Locations.Top, ((LayoutControlItem)Editor(map, "Plain").Parent).TextLocation);
-                Assert.Equal(DevExpress.Utils.Locations.Right, ((LayoutControlItem)Editor(map, "Own").Parent).TextLocation);
+                var map = Install(form, group, new Labels());
+                Assert.Equal((Locations.Top, Locations.Right), (LabelAt(map, "Plain"), LabelAt(map, "Own")));
                 Assert.Equal(new[] { "b", "A" }, Ui.All<TabbedControlGroup>(group).Single().TabPages.Select(p => p.Text));
                 Assert.Equal(new[] { "b", "A" }, new[] { "Y", "Z" }.Select(n => map.Single(m => m.Property.Name == n).ChapterName));
-                map = Install(builder, form, group, new Labels(), EditorLabelLocation.Bottom);
-                Assert.Equal(DevExpress.Utils.Locations.Bottom, ((LayoutControlItem)Editor(map, "Plain").Parent).TextLocation);
-                Assert.Equal(DevExpress.Utils.Locations.Right, ((LayoutControlItem)Editor(map, "Own").Parent).TextLocation);
+                map = Install(form, group, new Labels(), EditorLabelLocation.Bottom);
+                Assert.Equal((Locations.Bottom, Locations.Right), (LabelAt(map, "Plain"), LabelAt(map, "Own")));
                 Assert.Single(group.Controls.OfType<LayoutControlItem>());
                 Assert.Single(group.Controls.OfType<TabbedControlGroup>());
             }
@@ -241,7 +242,7 @@ namespace Belveza.Forms.Tests
             using (var form = new Form())
             {
                 var group = new LayoutControlGroup();
-                var map = Install(builder, form, group, refs);
+                var map = Install(form, group, refs);
                 var list = Ui.All<CheckedListBoxControl>(group).Single();
                 Assert.Equal(new[] { 1 }, list.CheckedIndices.Cast<int>());
                 list.SetItemChecked(0, true);
@@ -415,15 +416,15 @@ namespace Belveza.Forms.Tests
         }
 
         [Theory]
-        [InlineData("play.svg")]
-        [InlineData("Keys.svg")]
-        [InlineData("iconmonstr-key-2.svg")]
-        [InlineData("icons/cloud-service")]
-        [InlineData("no-such-icon.svg")]
-        [InlineData(null)]
-        public void GetSvgImage_ByNameAliasOrFallback(string name)
+        [InlineData("play.svg", "play")]
+        [InlineData("Keys.svg", "keys")]
+        [InlineData("iconmonstr-key-2.svg", "keys")]
+        [InlineData("icons/cloud-service", "cloud-service")]
+        [InlineData("no-such-icon.svg", "task-runners-svgrepo-com")]
+        [InlineData(null, "play")]
+        public void GetSvgImage_ByNameAliasOrFallback(string name, string icon)
         {
-            Assert.Equal("svg", DataActionIconProvider.GetSvgImage(name).Document.DocumentElement.LocalName);
+            Assert.Equal(icon, DataActionIconProvider.GetSvgImage(name).Document.DocumentElement.GetAttribute("id"));
         }
 
         [Fact]
@@ -442,7 +443,7 @@ namespace Belveza.Forms.Tests
                     {
                         Ui.All<ComboBox>(f).Where(c => c.GetType() == typeof(ComboBox)).OrderBy(c => c.Top).First().Text = file;
                         Ui.Press(f, "Open");
-                    }, f => f != form);
+                    }, f => f != form && f.Text == "Open");
                     PressEditorButton(be, ButtonPredefines.Ellipsis);
                     Assert.Equal(file, be.Text);
                 }

@@ -262,7 +262,7 @@ namespace Belveza.Forms.Tests
             var doc = new Doc { Customers = new BindingList<Customer>(Customers.ToList()) };
             builder.ContextObjects.Add(new Doc());
             builder.ContextObjects.Add(doc);
-            var lookup = builder.InstallGrid(new List<Order>()).MainView is GridView v ? (RepositoryItemLookUpEdit)v.Columns["CustomerId"].ColumnEdit : null;
+            var lookup = (RepositoryItemLookUpEdit)((GridView)builder.InstallGrid(new List<Order>()).MainView).Columns["CustomerId"].ColumnEdit;
             Assert.Same(doc.Customers, lookup.DataSource);
 
             var plain = new WinFormsControlBuilder().InstallGrid(new List<Order>(), editable: false);
