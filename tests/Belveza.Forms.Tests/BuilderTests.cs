@@ -130,7 +130,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void FormsAndBars_AreBuiltAndFound()
+        public void FormsAndBarsAreBuiltAndFound()
         {
             using (var form = builder.InstallForm("Title", 500, 300, FormStartPosition.CenterScreen))
             {
@@ -151,7 +151,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallBarManagerAndRibbon_OnlyRequestedBars()
+        public void InstallBarManagerAndRibbonOnlyRequestedBars()
         {
             using (var form = new XtraForm())
             {
@@ -171,7 +171,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallEditors_OneBoundEditorPerPropertyWithChapters()
+        public void InstallEditorsOneBoundEditorPerPropertyWithChapters()
         {
             var doc = new Doc();
             using (var form = new Form())
@@ -196,7 +196,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallEditors_EditorChosenByAttributeNameAndType()
+        public void InstallEditorsEditorChosenByAttributeNameAndType()
         {
             using (var form = new Form())
             {
@@ -217,7 +217,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallEditors_LabelLocationOrderAndRebuild()
+        public void InstallEditorsLabelLocationOrderAndRebuild()
         {
             Assert.Equal(new[] { "*", "b", "A" }, DataFormAttribute.GetChapterNames(typeof(Labels)));
             using (var form = new Form())
@@ -235,7 +235,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallEditors_ReferenceListsAndExampleAndInfoButtons()
+        public void InstallEditorsReferenceListsAndExampleAndInfoButtons()
         {
             var refs = new Refs();
             builder.ContextObjects.Add(new TopicStore());
@@ -262,7 +262,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallActionButtons_ButtonRunsAction()
+        public void InstallActionButtonsButtonRunsAction()
         {
             var ribbon = new RibbonControl();
             var page = new RibbonPage("Actions");
@@ -275,7 +275,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallActionButtons_GroupPerDeclaringTypeReusedOnSecondCall()
+        public void InstallActionButtonsGroupPerDeclaringTypeReusedOnSecondCall()
         {
             var ribbon = new RibbonControl();
             var page = new RibbonPage("Actions");
@@ -296,7 +296,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void CreateSchedulerControl_MonthViewWithAppointments()
+        public void CreateSchedulerControlMonthViewWithAppointments()
         {
             var start = new DateTime(2024, 5, 3, 9, 0, 0);
             var list = new List<AppointmentInfo> { new AppointmentInfo { Date = start, Duration = TimeSpan.FromHours(2), Caption = "Meeting" } };
@@ -312,7 +312,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void ShowDialogForm_SizedResizableContentOk()
+        public void ShowDialogFormSizedResizableContentOk()
         {
             var box = new TextBox();
             Size client = Size.Empty;
@@ -331,7 +331,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void ShowDialogForm_UnsizedFixedCancel()
+        public void ShowDialogFormUnsizedFixedCancel()
         {
             var box = new TextBox();
             Control parent = null;
@@ -355,7 +355,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void ToolbarHelpers_MenusButtonsAndBarLookup()
+        public void ToolbarHelpersMenusButtonsAndBarLookup()
         {
             using (var form = builder.InstallForm())
             {
@@ -381,7 +381,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void SetIconAndBarLookup_MatchByPattern()
+        public void SetIconAndBarLookupMatchByPattern()
         {
             DevExpressUtils.RessourceAssembly = typeof(DevExpressUtils).Assembly;
             try
@@ -422,13 +422,13 @@ namespace Belveza.Forms.Tests
         [InlineData("icons/cloud-service", "cloud-service")]
         [InlineData("no-such-icon.svg", "task-runners-svgrepo-com")]
         [InlineData(null, "play")]
-        public void GetSvgImage_ByNameAliasOrFallback(string name, string icon)
+        public void GetSvgImageByNameAliasOrFallback(string name, string icon)
         {
             Assert.Equal(icon, DataActionIconProvider.GetSvgImage(name).Document.DocumentElement.GetAttribute("id"));
         }
 
         [Fact]
-        public void OpenFilePicker_EllipsisWritesChosenFile()
+        public void OpenFilePickerEllipsisWritesChosenFile()
         {
             var file = Path.GetTempFileName();
             try
@@ -455,7 +455,7 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void ControlHelpers_PlacementTreeNodesAndTextEditors()
+        public void ControlHelpersPlacementTreeNodesAndTextEditors()
         {
             using (var panel = new Panel { Height = 25 })
             {
