@@ -15,6 +15,7 @@ using DevExpress.XtraEditors;
 using System.Xml;
 using System.Runtime.Versioning;
 
+using Microsoft.VisualStudio.Shell.Interop;
 
 namespace Belveza.Forms
 {

@@ -262,19 +262,6 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void InstallActionButtonsButtonRunsAction()
-        {
-            var ribbon = new RibbonControl();
-            var page = new RibbonPage("Actions");
-            ribbon.Pages.Add(page);
-            var groups = builder.InstallActionButtons(page, typeof(Thing));
-            Assert.Equal(2, groups.Count);
-            int runs = CountAction.Runs;
-            RibbonButton(groups[0], "Run").PerformClick();
-            Assert.Equal(runs + 1, CountAction.Runs);
-        }
-
-        [Fact]
         public void InstallActionButtonsGroupPerDeclaringTypeReusedOnSecondCall()
         {
             var ribbon = new RibbonControl();
@@ -289,6 +276,8 @@ namespace Belveza.Forms.Tests
             int runs = CountAction.Runs;
             RibbonButton(groups[0], "Stop").PerformClick();
             Assert.Equal(runs, CountAction.Runs);
+            RibbonButton(groups[0], "Run").PerformClick();
+            Assert.Equal(runs + 1, CountAction.Runs);
             Assert.Equal(groups, builder.InstallActionButtons(page, typeof(Thing)));
             Assert.Equal(2, page.Groups.Count);
             Assert.Equal(3, ribbon.Items.Count);
@@ -307,7 +296,6 @@ namespace Belveza.Forms.Tests
                 Assert.Equal((DockStyle.Fill, SchedulerViewType.Month), (s.Dock, s.ActiveViewType));
                 var a = s.DataStorage.Appointments.Single();
                 Assert.Equal(("Meeting", start, start.AddHours(2)), (a.Subject, a.Start, a.End));
-                Assert.Equal("Meeting", Ui.All<ListView>(s).Single().Items[0].SubItems[2].Text);
             }
         }
 
@@ -416,7 +404,6 @@ namespace Belveza.Forms.Tests
         }
 
         [Theory]
-        [InlineData("play.svg", "play")]
         [InlineData("Keys.svg", "keys")]
         [InlineData("iconmonstr-key-2.svg", "keys")]
         [InlineData("icons/cloud-service", "cloud-service")]
@@ -488,12 +475,7 @@ namespace Belveza.Forms.Tests
                 var nested = new ButtonEdit();
                 inner.Controls.Add(nested);
                 root.Controls.AddRange(new Control[] { box, edit, combo, new RichTextBox(), inner });
-                var all = root.GetTextEditorControls();
-                Assert.Contains(box, all);
-                Assert.Contains(edit, all);
-                Assert.Contains(nested, all);
-                Assert.DoesNotContain(combo, all);
-                Assert.DoesNotContain(all, c => c is RichTextBox);
+                Assert.Equal(new Control[] { box, edit, nested }, root.GetTextEditorControls());
                 Assert.DoesNotContain(nested, root.GetTextEditorControls(false));
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -133,12 +134,14 @@ namespace Belveza.Forms.Tests
             var other = StartSleep("65534");
             Process later = null;
             List<int> own = null, all = null, refreshed = null;
+            int gridTop = 0;
             string details = null;
             try
             {
                 Ui.OnForm<ProcessListDialog>(f =>
                 {
                     var grid = Ui.All<DataGridView>(f).Single();
+                    gridTop = f.PointToClient(grid.PointToScreen(Point.Empty)).Y;
                     Func<List<int>> pids = () => grid.Rows.Cast<DataGridViewRow>().Select(r => Convert.ToInt32(r.Cells[1].Value)).ToList();
                     Pump(() => pids().Contains(self));
                     own = pids();
@@ -172,6 +175,7 @@ namespace Belveza.Forms.Tests
             Assert.DoesNotContain(later.Id, all);
             Assert.Contains(later.Id, refreshed);
             Assert.Contains(host + " --port", details);
+            Assert.InRange(gridTop, 32, 99);
         }
 
         /// <summary>Runs in an AppDomain whose entry assembly is UpdateServer.exe, as a caller's program would have one.</summary>
@@ -282,7 +286,7 @@ namespace Belveza.Forms.Tests
             string seen = null;
             Ui.OnForm<StatusDialog>(f =>
             {
-                Pump(() => Shown(f).StartsWith("load|half"));
+                Pump(() => Shown(f).StartsWith("load|half|50"));
                 seen = Shown(f);
                 go.Set();
             });

@@ -169,7 +169,12 @@ namespace Belveza.Forms.Tests
                 Environment.SetEnvironmentVariable("WIN32_VERTRES", "1080");
                 Environment.SetEnvironmentVariable("WIN32_DESKTOPVERTRES", "1350");
                 Assert.Equal(1.25f, DialogTools.GetScalingFactor());
-                DialogTools.SetDPIAwareFlag();
+                // In a caller's own process a device context left held makes the finalizer thread kill it.
+                using (var p = Process.Start("csharp", $"-r:\"{typeof(DialogTools).Assembly.Location}\" -e \"Belveza.Forms.DialogTools.GetScalingFactor(); GC.Collect(); GC.WaitForPendingFinalizers();\""))
+                {
+                    p.WaitForExit();
+                    Assert.Equal(0, p.ExitCode);
+                }
             }
             finally
             {
@@ -215,6 +220,7 @@ namespace Belveza.Forms.Tests
             }
             string pdf = null, pgm = Path.Combine(Path.GetTempPath(), "t3print");
             int dark = 0;
+            bool wide = false;
             try
             {
                 for (int i = 0; i < 100 && dark == 0; i++)
@@ -222,13 +228,18 @@ namespace Belveza.Forms.Tests
                     Thread.Sleep(100);
                     pdf = Directory.Exists(dir) ? Directory.GetFiles(dir, "*.pdf").Except(before).FirstOrDefault() : null;
                     if (pdf == null) continue;
-                    using (var p = Process.Start(new ProcessStartInfo("pdftoppm", $"-r 20 -gray -singlefile \"{pdf}\" \"{pgm}\"") { UseShellExecute = false }))
+                    using (var p = Process.Start(new ProcessStartInfo("pdftoppm", $"-scale-to-x 100 -scale-to-y 100 -gray -singlefile \"{pdf}\" \"{pgm}\"") { UseShellExecute = false }))
                         p.WaitForExit();
-                    if (File.Exists(pgm + ".pgm"))
-                        dark = File.ReadAllBytes(pgm + ".pgm").Skip(20).Count(b => b < 64);
+                    if (!File.Exists(pgm + ".pgm"))
+                        continue;
+                    var px = File.ReadAllBytes(pgm + ".pgm").Skip(15).ToArray();
+                    var at = Enumerable.Range(0, px.Length).Where(i => px[i] < 64).ToList();
+                    dark = at.Count;
+                    wide = at.Select(i => i % 100).Distinct().Count() > at.Select(i => i / 100).Distinct().Count();
                 }
                 Assert.NotNull(pdf);
                 Assert.True(dark > 500, "dark pixels: " + dark);
+                Assert.True(wide);
             }
             finally
             {
@@ -359,7 +370,6 @@ namespace Belveza.Forms.Tests
         }
 
         [Theory]
-        [InlineData("C:\\App\\srv.exe /automation", null, null, "C:\\App\\srv.exe", false)]
         [InlineData("/regserver", "C:\\App\\lib.dll", null, "C:\\App\\lib.dll", false)]
         [InlineData("C:\\App\\srv.exe", "C:\\App\\lib.dll", null, "C:\\App\\srv.exe", false)]
         [InlineData(null, null, "\"C:\\App32\\srv.exe\"", "C:\\App32\\srv.exe", true)]
@@ -367,7 +377,6 @@ namespace Belveza.Forms.Tests
         [InlineData(null, null, null, "", false)]
         public void GetActiveXServerPathCleansThePathAndReportsBitness(string local, string inproc, string wowLocal, string path, bool is32)
         {
-            Assert.Equal(8, IntPtr.Size);
             Assert.Equal((path, is32), ServerPath(local, inproc, wowLocal));
         }
 

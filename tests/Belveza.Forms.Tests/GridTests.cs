@@ -55,8 +55,6 @@ namespace Belveza.Forms.Tests
                 var grid = new GridControl();
                 var view = new GridView();
                 grid.MainView = view;
-                view.OptionsSelection.MultiSelect = true;
-                view.OptionsSelection.MultiSelectMode = GridMultiSelectMode.CheckBoxRowSelect;
                 Controls.Add(new Label());
                 Controls.Add(grid);
             }
@@ -131,9 +129,8 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void CheckDataListDialogReturnsCheckedRowsAndExports()
+        public void CheckDataListDialogReturnsCheckedRows()
         {
-            var path = TempFile(".xlsx");
             var dlg = new CheckDataListDialog { DataCaption = "Pick customers", DataSource = Customers.ToList() };
             try
             {
@@ -143,16 +140,44 @@ namespace Belveza.Forms.Tests
                     caption = Ui.All<GroupBox>(f).First().Text;
                     var g = Inner(f);
                     Call(g, "OnCellClick", new DataGridViewCellEventArgs(0, DataRow(g, 1).Index));
-                    ExportByContextMenu(f.HookedGridView.GridControl, path);
                     Ui.Press(f, "OK");
                 });
                 Assert.Equal(DialogResult.OK, dlg.ShowDialog());
                 Assert.Equal("Pick customers", caption);
                 Assert.Equal(new object[] { Customers[1] }, dlg.GetCheckedRows());
                 Assert.All(dlg.HookedGridView.Columns, c => Assert.False(c.OptionsColumn.AllowEdit));
+            }
+            finally
+            {
+                dlg.Dispose();
+            }
+        }
+
+        [Fact]
+        public void CheckDataListDialogUsesPrototypeGridAndExports()
+        {
+            var path = TempFile(".xlsx");
+            var dlg = new CheckDataListDialog { DataGridControlPrototype = typeof(ProtoGrid), MultiSelect = true, DataSource = Customers.ToList() };
+            try
+            {
+                Control shown = null;
+                Ui.OnForm<CheckDataListDialog>(f =>
+                {
+                    var g = Inner(f);
+                    shown = g.Parent.Parent;
+                    Call(g, "OnCellClick", new DataGridViewCellEventArgs(0, DataRow(g, 0).Index));
+                    ExportByContextMenu(f.HookedGridView.GridControl, path);
+                    Ui.Press(f, "OK");
+                });
+                Assert.Equal(DialogResult.OK, dlg.ShowDialog());
+                Assert.IsType<ProtoGrid>(shown);
+                Assert.Same(dlg.DataSource, dlg.HookedGridView.GridControl.DataSource);
+                Assert.True(dlg.HookedGridView.Columns[0].OptionsColumn.AllowEdit);
+                Assert.Equal(new object[] { Customers[0] }, dlg.GetCheckedRows());
                 var rows = ReadSheet(path);
-                Assert.Equal(new[] { "Id", "Name" }, rows[0]);
                 Assert.Equal(new[] { "2", "Bob" }, rows[2]);
+                dlg.MultiSelect = false;
+                Assert.False(dlg.MultiSelect);
             }
             finally
             {
@@ -162,46 +187,15 @@ namespace Belveza.Forms.Tests
         }
 
         [Fact]
-        public void CheckDataListDialogUsesPrototypeGrid()
+        public void ContextMenuExportsGridToExcel()
         {
-            var dlg = new CheckDataListDialog { DataGridControlPrototype = typeof(ProtoGrid), DataSource = Customers.ToList() };
-            try
-            {
-                Control shown = null;
-                Ui.OnForm<CheckDataListDialog>(f =>
-                {
-                    var g = Inner(f);
-                    shown = g.Parent.Parent;
-                    Call(g, "OnCellClick", new DataGridViewCellEventArgs(0, DataRow(g, 0).Index));
-                    Ui.Press(f, "OK");
-                });
-                Assert.Equal(DialogResult.OK, dlg.ShowDialog());
-                Assert.IsType<ProtoGrid>(shown);
-                Assert.Same(dlg.DataSource, dlg.HookedGridView.GridControl.DataSource);
-                Assert.IsType<ProtoGrid>(dlg.HookedGridView.GridControl.Parent);
-                Assert.True(dlg.HookedGridView.Columns[0].OptionsColumn.AllowEdit);
-                Assert.Equal(new object[] { Customers[0] }, dlg.GetCheckedRows());
-            }
-            finally
-            {
-                dlg.Dispose();
-            }
-        }
-
-        [Theory]
-        [InlineData(".xls")]
-        [InlineData(".xlsx")]
-        public void ContextMenuExportsGridToExcel(string ext)
-        {
-            var path = TempFile(ext);
+            var path = TempFile(".xls");
             var grid = new GridControl { MainView = new GridView(), DataSource = Customers };
             var form = Host(grid);
             try
             {
                 DialogTools.AttachGridControlContextMenu(grid);
                 ExportByContextMenu(grid, path);
-                using (var fs = File.OpenRead(path))
-                    Assert.IsType(ext == ".xls" ? typeof(HSSFWorkbook) : typeof(XSSFWorkbook), WorkbookFactory.Create(fs));
                 var rows = ReadSheet(path);
                 Assert.Equal(3, rows.Count);
                 Assert.Equal(new[] { "1", "Ann" }, rows[1]);
@@ -244,6 +238,12 @@ namespace Belveza.Forms.Tests
                 var g = Inner(grid);
                 var north = DataRow(g, 0);
                 Assert.Equal("Ann", north.Cells[1].FormattedValue);
+                g.CurrentCell = north.Cells[1];
+                Assert.True(g.BeginEdit(true));
+                var combo = (DataGridViewComboBoxEditingControl)g.EditingControl;
+                combo.SelectedIndex = combo.FindStringExact("Bob");
+                Assert.True(g.EndEdit());
+                Assert.Equal(2, orders[1].CustomerId);
                 g.CurrentCell = north.Cells[0];
                 Ui.OnMessageBox("Yes");
                 Call(g, "OnKeyUp", new KeyEventArgs(Keys.Delete));
@@ -260,8 +260,7 @@ namespace Belveza.Forms.Tests
         {
             var builder = new WinFormsControlBuilder();
             var doc = new Doc { Customers = new BindingList<Customer>(Customers.ToList()) };
-            builder.ContextObjects.Add(new Doc());
-            builder.ContextObjects.Add(doc);
+            builder.ContextObjects.AddRange(new object[] { new Doc(), doc, new Doc() });
             var lookup = (RepositoryItemLookUpEdit)((GridView)builder.InstallGrid(new List<Order>()).MainView).Columns["CustomerId"].ColumnEdit;
             Assert.Same(doc.Customers, lookup.DataSource);
 

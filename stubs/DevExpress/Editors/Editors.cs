@@ -220,11 +220,14 @@ namespace DevExpress.XtraEditors
         }
     }
 
+    /// <summary>The text box inside a text editor: a type of its own, so it is not taken for a plain TextBox.</summary>
+    class EditorTextBox : TextBox { }
+
     public class TextEdit : BaseEdit
     {
         readonly Label m_prompt = new Label { ForeColor = SystemColors.GrayText, AutoSize = false, Visible = false };
 
-        public TextEdit() : this(new RepositoryItemTextEdit(), new TextBox()) { }
+        public TextEdit() : this(new RepositoryItemTextEdit(), new EditorTextBox()) { }
 
         internal TextEdit(RepositoryItemTextEdit properties, Control inner) : base(properties)
         {
@@ -249,6 +252,12 @@ namespace DevExpress.XtraEditors
 
         protected virtual object InputValue() => Inner.Text;
 
+        protected override void OnFontChanged(EventArgs e)
+        {
+            base.OnFontChanged(e);
+            if (Inner is TextBox box && !box.Multiline && Properties.AutoHeight) Height = box.PreferredHeight;
+        }
+
         protected override void ShowValue() { Inner.Text = Convert.ToString(EditValue, CultureInfo.CurrentCulture); UpdatePrompt(); }
 
         protected override void ApplyProperties()
@@ -268,7 +277,7 @@ namespace DevExpress.XtraEditors
         {
             if (Inner == null) return;
             string text = !string.IsNullOrEmpty(Properties.NullValuePrompt) && Properties.NullValuePromptShowForEmptyValue ? Properties.NullValuePrompt
-                : EditValue == null ? Properties.NullText : null;
+                : EditValue == null || EditValue == DBNull.Value ? Properties.NullText : null;
             m_prompt.Visible = !string.IsNullOrEmpty(text) && Inner.Text.Length == 0 && !Inner.Focused && Inner is TextBox;
             m_prompt.Text = text;
             m_prompt.BackColor = Inner.BackColor;
@@ -279,7 +288,7 @@ namespace DevExpress.XtraEditors
 
     public class MemoEdit : TextEdit
     {
-        public MemoEdit() : base(new RepositoryItemMemoEdit(), new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical }) { }
+        public MemoEdit() : base(new RepositoryItemMemoEdit(), new EditorTextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Vertical }) { }
         public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)base.Properties;
         protected override Size DefaultSize => new Size(100, 96);
 
@@ -308,7 +317,7 @@ namespace DevExpress.XtraEditors
     {
         readonly FlowLayoutPanel m_buttons = new FlowLayoutPanel { Dock = DockStyle.Right, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = Padding.Empty, Padding = Padding.Empty };
 
-        public ButtonEdit() : this(new RepositoryItemButtonEdit(), new TextBox())
+        public ButtonEdit() : this(new RepositoryItemButtonEdit(), new EditorTextBox())
         {
             Properties.Buttons.Add(new EditorButton(ButtonPredefines.Ellipsis));
         }
@@ -358,7 +367,7 @@ namespace DevExpress.XtraEditors
     {
         readonly EditorButton m_popupButton = new EditorButton(ButtonPredefines.Combo);
 
-        public MemoExEdit() : base(new RepositoryItemMemoExEdit(), new TextBox()) { Properties.Buttons.Add(m_popupButton); }
+        public MemoExEdit() : base(new RepositoryItemMemoExEdit(), new EditorTextBox()) { Properties.Buttons.Add(m_popupButton); }
         public new RepositoryItemMemoExEdit Properties => (RepositoryItemMemoExEdit)base.Properties;
 
         protected override void OnEditorButtonClick(EditorButton button)

@@ -39,7 +39,9 @@ namespace DevExpress.XtraGrid
         internal readonly DataGridView Grid = new DataGridView
         {
             Dock = DockStyle.Fill, AutoGenerateColumns = false, AllowUserToDeleteRows = false, AllowUserToResizeRows = false,
-            BorderStyle = System.Windows.Forms.BorderStyle.None, BackgroundColor = System.Drawing.SystemColors.Window, RowHeadersWidth = 24
+            BorderStyle = System.Windows.Forms.BorderStyle.None, BackgroundColor = System.Drawing.SystemColors.Window, RowHeadersWidth = 24,
+            // Its own: Mono rebinds the grid, ending the edit, when a lookup cell's list makes the form's binding context.
+            BindingContext = new BindingContext()
         };
 
         public GridControl()
@@ -54,7 +56,6 @@ namespace DevExpress.XtraGrid
             // Mono stores a new row's value after these events: sync again once it is there.
             Grid.CellEndEdit += (s, e) => { View?.SyncRow(e.RowIndex); if (Grid.IsHandleCreated) Grid.BeginInvoke((Action)(() => View?.SyncRow(e.RowIndex))); };
             Grid.CellFormatting += (s, e) => View?.OnCellFormatting(e);
-            Grid.CellParsing += (s, e) => View?.OnCellParsing(e);
             Grid.RowValidated += (s, e) => { if (e.RowIndex < Grid.Rows.Count) View?.CommitRow(Grid.Rows[e.RowIndex]); };
             Grid.CellClick += (s, e) => View?.OnCellClick(e);
             Grid.ColumnHeaderMouseClick += (s, e) => { if (e.Button == MouseButtons.Left) View?.OnColumnHeaderClick(e.ColumnIndex); };

@@ -408,7 +408,7 @@ namespace DevExpress.XtraGrid.Views.Base
             if (col.ColumnEdit is RepositoryItemLookUpEdit lu && lu.DataSource != null)
                 dc = new DataGridViewComboBoxColumn
                 {
-                    DataSource = lu.DataSource, DisplayMember = lu.DisplayMember ?? string.Empty, ValueMember = lu.ValueMember ?? string.Empty,
+                    CellTemplate = new LookUpCell(), DataSource = lu.DataSource, DisplayMember = lu.DisplayMember ?? string.Empty, ValueMember = lu.ValueMember ?? string.Empty,
                     DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing, FlatStyle = FlatStyle.Flat
                 };
             else if (type == typeof(bool))
@@ -553,7 +553,7 @@ namespace DevExpress.XtraGrid.Views.Base
             finally { m_self--; }
         }
 
-        /// <summary>Shows and parses a lookup column's display member instead of its value.</summary>
+        /// <summary>Shows a lookup column's display member instead of its value.</summary>
         internal void OnCellFormatting(DataGridViewCellFormattingEventArgs e)
         {
             if (e.ColumnIndex >= 0 && Grid?.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn c && c.Tag is GridColumn col && col.ColumnEdit is RepositoryItemLookUpEdit lu)
@@ -563,12 +563,12 @@ namespace DevExpress.XtraGrid.Views.Base
             }
         }
 
-        internal void OnCellParsing(DataGridViewCellParsingEventArgs e)
+        /// <summary>A lookup column's cell: Mono parses the chosen text here, without raising CellParsing.</summary>
+        private sealed class LookUpCell : DataGridViewComboBoxCell
         {
-            if (e.ColumnIndex >= 0 && Grid?.Columns[e.ColumnIndex] is DataGridViewComboBoxColumn c && c.Tag is GridColumn col && col.ColumnEdit is RepositoryItemLookUpEdit lu)
+            public override object ParseFormattedValue(object formattedValue, DataGridViewCellStyle cellStyle, TypeConverter formattedValueTypeConverter, TypeConverter valueTypeConverter)
             {
-                e.Value = lu.GetValue(e.Value as string);
-                e.ParsingApplied = true;
+                return ((RepositoryItemLookUpEdit)((GridColumn)OwningColumn.Tag).ColumnEdit).GetValue(formattedValue as string);
             }
         }
 
