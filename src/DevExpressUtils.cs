@@ -65,11 +65,10 @@ namespace Belveza.Forms
                     if (!string.IsNullOrEmpty(iconName))
                     {
                         var asm = RessourceAssembly;
-                        // Without an explicit RessourceAssembly, the assembly that called this
-                        // method is searched, which is the one calling the extension only when it
-                        // calls SetIcon directly; through AddMenu or AddButton it is this
-                        // assembly.
-                        if (asm == null) asm = System.Reflection.Assembly.GetCallingAssembly();
+                        // Without an explicit RessourceAssembly, the assembly that called the
+                        // extension is searched, also when it went through AddMenu, AddButton or
+                        // a ToolbarBuilder.
+                        if (asm == null) asm = new System.Diagnostics.StackTrace().GetFrames().Select(f => f.GetMethod().DeclaringType.Assembly).First(a => a != typeof(DevExpressUtils).Assembly);
 
                         if (iconName == "auto")
                         {
@@ -81,11 +80,9 @@ namespace Belveza.Forms
 
                         var asmRess = asm.GetManifestResourceNames();
 
-                        // The name is inserted into the pattern unescaped, so characters such as
-                        // '.' or '+' act as regex syntax. At least one character must follow the
-                        // name: "save" matches "App.Icons.save_16.svg" but not
-                        // "App.Icons.save.svg".
-                        var rex = new System.Text.RegularExpressions.Regex(iconName + ".+(\\.svg|\\.png)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        // At least one character must follow the name: "save" matches
+                        // "App.Icons.save_16.svg" but not "App.Icons.save.svg".
+                        var rex = new System.Text.RegularExpressions.Regex(System.Text.RegularExpressions.Regex.Escape(iconName) + ".+(\\.svg|\\.png)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         // Resource order decides the pick when several names match.
                         string ressName = asmRess.FirstOrDefault(i => rex.IsMatch(i));
                         
@@ -105,7 +102,8 @@ namespace Belveza.Forms
                                     {
                                         if (ressName.ToLower().EndsWith(".png"))
                                         {
-                                            item.ImageOptions.Image = System.Drawing.Image.FromStream(s);
+                                            using (var img = System.Drawing.Image.FromStream(s))
+                                                item.ImageOptions.Image = new System.Drawing.Bitmap(img);
                                         }
                                     }
                                     

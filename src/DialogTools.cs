@@ -105,7 +105,7 @@ namespace Belveza.Forms
                         string assemblyFilepath = Path.Combine(assembliesDir, assemblyItem.SelectSingleNode("filename").InnerText);
                         // The loop does not stop on a match, so if several items share a name the
                         // last one listed is the one returned.
-                        result = Assembly.LoadFrom(assemblyFilepath, Assembly.GetExecutingAssembly().Evidence);
+                        result = Assembly.LoadFrom(assemblyFilepath);
                     }
                 }
             }
@@ -311,6 +311,7 @@ namespace Belveza.Forms
                         if (rk != null)
                         {
                             execPath = (string)rk.GetValue("", "");
+                            rk.Close();
 
                             // Strips quoting and trailing switches, e.g. "C:\App\srv.exe"
                             // /automation becomes C:\App\srv.exe. Text before an opening quote is
@@ -451,14 +452,16 @@ namespace Belveza.Forms
                 else
                     imgRect.Width = (int)((double)img.Width / (double)img.Height * (double)imgRect.Height);
 
-                // Centring uses the paper size rather than the margin box, so the image sits in
-                // the middle of the whole sheet.
-                imgRect.Y = (((PrintDocument)sender).DefaultPageSettings.PaperSize.Height - imgRect.Height) / 2;
-                imgRect.X = (((PrintDocument)sender).DefaultPageSettings.PaperSize.Width - imgRect.Width) / 2;
+                // Centring uses the paper size, turned with the page, rather than the margin box,
+                // so the image sits in the middle of the whole sheet.
+                var page = ((PrintDocument)sender).DefaultPageSettings;
+                imgRect.Y = ((page.Landscape ? page.PaperSize.Width : page.PaperSize.Height) - imgRect.Height) / 2;
+                imgRect.X = ((page.Landscape ? page.PaperSize.Height : page.PaperSize.Width) - imgRect.Width) / 2;
                 
                 e.Graphics.DrawImage(img, imgRect);
             });
 
+            pdoc.DefaultPageSettings.Landscape = img.Width > img.Height;
             pdoc.Print();
         }
         public void PrintImage(stdole.StdPicture picture, bool showPrinterDialog)
@@ -743,6 +746,7 @@ namespace Belveza.Forms
             Microsoft.Win32.RegistryKey rk = getSettingRegKey(form, false);
             if (rk != null)
             {
+                rk.Dispose();
                 return true;
             }
             else return false;
@@ -753,8 +757,10 @@ namespace Belveza.Forms
         /// </summary>
         public static void RestoreFormPosition(Form form)
 		{
-			 using (Microsoft.Win32.RegistryKey rk = getSettingRegKey(form))
+			 using (Microsoft.Win32.RegistryKey rk = getSettingRegKey(form, false))
 			 {
+				if (rk == null)
+					return;
 				
 
                 Screen s = Screen.FromControl(form);
@@ -791,19 +797,20 @@ namespace Belveza.Forms
                 }
                 catch (Exception ex) { }
 
-                // Coordinates past the working area's right or bottom edge restart at zero.
-                if (left > screenRec.Width) left = 0;
-                if (top > screenRec.Height) top = 0;
+                // Coordinates past the working area's right or bottom edge restart at its left or
+                // top edge.
+                if (left > screenRec.Right) left = screenRec.Left;
+                if (top > screenRec.Bottom) top = screenRec.Top;
 
                 // Size is trimmed so the window ends at the working area edge, e.g. left 1500 and
                 // width 600 on a 1920 wide area gives width 420.
-                if (left + w > screenRec.Width) w = screenRec.Width - left;
-                if (top + h > screenRec.Height) h = screenRec.Height - top;
+                if (left + w > screenRec.Right) w = screenRec.Right - left;
+                if (top + h > screenRec.Bottom) h = screenRec.Bottom - top;
 
                 // A window is moved only when it lies wholly left of or above the area; a partly
                 // visible window keeps its position.
-                if (left < 0 && left + w < 0) left = 0;
-                if (top < 0 && top + h < 0) top = 0;
+                if (left < screenRec.Left && left + w < screenRec.Left) left = screenRec.Left;
+                if (top < screenRec.Top && top + h < screenRec.Top) top = screenRec.Top;
 
                 
                 form.Location = new Point(left, top);
@@ -897,10 +904,10 @@ namespace Belveza.Forms
                 tc.Dock = DockStyle.Fill;
             }
 
-            // The header close button removes the page that is currently selected.
+            // Removes the page whose close button was pressed.
             tc.CloseButtonClick += new EventHandler((sender, e) =>
                 {
-                    tc.TabPages.Remove(tc.SelectedTabPage);
+                    tc.TabPages.Remove((DevExpress.XtraTab.XtraTabPage)((DevExpress.XtraTab.ViewInfo.ClosePageButtonEventArgs)e).Page);
                 });
 
         }

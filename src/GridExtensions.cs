@@ -205,17 +205,18 @@ namespace Belveza.Forms
 			bool result = false;
 
 			// When a field name is given, selection is read from that field of the row, and only
-			// the value 1 counts as selected. If the row is neither a DataRow nor a ViewRecord,
-			// the ViewRecord branch dereferences null. Without a field name, the view's own
-			// selection state is used.
+			// the value 1 counts as selected. A row that is neither a DataRow nor a ViewRecord is
+			// read through the view. Without a field name, the view's own selection state is used.
 			if (!string.IsNullOrEmpty(selectedFieldName))
 			{
 				int rowIsSelected;
 
 				if (row != null)
 					rowIsSelected = Convert.ToInt32(row[selectedFieldName]);
-				else
+				else if (vr != null)
 					rowIsSelected = Convert.ToInt32(vr[selectedFieldName]);
+				else
+					rowIsSelected = Convert.ToInt32(gridView.GetRowCellValue(rowHandle, selectedFieldName));
 
 				if (rowIsSelected == 1)
 				{
@@ -423,15 +424,13 @@ namespace Belveza.Forms
 						// in ascending order.
 						List<GridGroupInfo> grouping = new List<GridGroupInfo>();
 						// Walks up from the innermost group towards the root. Each entry pairs a
-						// group's display text with the handle of its parent, not its own handle.
-						// The outermost group gets whatever handle GetParentRowHandle returns for
-						// it.
+						// group's display text with its own handle.
 						int parentHandle = rowHandle;
 						while (gridView.IsValidRowHandle(parentHandle))
 						{
 							string groupDisplayText = gridView.GetGroupRowDisplayText(parentHandle);
-							parentHandle = gridView.GetParentRowHandle(parentHandle);
 							grouping.Add(new GridGroupInfo() { DisplayText = groupDisplayText, RowHandle = parentHandle });
+							parentHandle = gridView.GetParentRowHandle(parentHandle);
 						}
 						// Entries are added innermost first, so after reversing, index 0 is the
 						// outermost grouping level.

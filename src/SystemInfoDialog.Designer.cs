@@ -22,7 +22,8 @@ namespace Belveza.Forms
             this.lvOfficeApps = new System.Windows.Forms.ListView();
             this.chOfficeApp = new System.Windows.Forms.ColumnHeader();
             this.chVersion = new System.Windows.Forms.ColumnHeader();
-            this.ilLVMain = new System.Windows.Forms.ImageList();
+            this.components = new System.ComponentModel.Container();
+            this.ilLVMain = new System.Windows.Forms.ImageList(this.components);
             this.label3 = new System.Windows.Forms.Label();
             this.lblEndPoint = new System.Windows.Forms.Label();
             this.panelTarget = new System.Windows.Forms.Panel();

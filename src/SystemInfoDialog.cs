@@ -100,13 +100,14 @@ namespace Belveza.Forms
 			    {
 			        System.Drawing.Icon ico = ExtractIconFromExe(sPath, true);
 			        // The ProgID is the image key that ties the row below to its icon.
-			        ilLVMain.Images.Add(sProgID[i], ico);
+			        if (ico != null)
+			            ilLVMain.Images.Add(sProgID[i], ico);
 			        ListViewItem itm = new ListViewItem(sCaptions[i]);
 			        itm.ImageKey = sProgID[i];
 
 			        String sVersionAPP = "<nicht installiert>";
 			        FileVersionInfo vinfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(sPath);
-			        sVersionAPP = vinfo.ProductVersion.ToString();
+			        sVersionAPP = vinfo.ProductVersion;
 
 			        itm.SubItems.Add(sVersionAPP);
 			        lvOfficeApps.Items.Add(itm);
@@ -175,6 +176,7 @@ namespace Belveza.Forms
 					{
 						// FileVersionInfo laden
 						var fvi = FileVersionInfo.GetVersionInfo(dllFile);
+						loadedVersions[dllFile] = fvi.FileVersion;
 					}
 					catch (Exception)
 					{

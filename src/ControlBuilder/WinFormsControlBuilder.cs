@@ -177,7 +177,8 @@ namespace Belveza.Forms.ControlBuilder
 
 
         /// <summary>
-        /// Returns null when the form is null or holds no BarManager among its controls.
+        /// Returns null when the form is null or holds no BarManager's dock control among its
+        /// controls.
         /// </summary>
         public BarManager GetBarManager(XtraForm form)
         {
@@ -185,7 +186,7 @@ namespace Belveza.Forms.ControlBuilder
 
             if (form != null)
             {
-                var bmgr = form.Controls.OfType<BarManager>();
+                var bmgr = form.Controls.OfType<BarDockControl>().Select(i => i.Manager);
                 bm = bmgr.FirstOrDefault();
             }
 
@@ -336,18 +337,20 @@ namespace Belveza.Forms.ControlBuilder
 
 
         /// <summary>
-        /// The status bar is added to the form only when requested. Only the ribbon is returned to
-        /// the caller.
+        /// The status bar is linked to the ribbon and added to the form only when requested. Only
+        /// the ribbon is returned to the caller.
         /// </summary>
         public RibbonControl InstallRibbon(XtraForm form, bool installStatusBar = true)
         {
             var ribbon = new RibbonControl();
-            var ribStatus = new RibbonStatusBar();
+            var ribStatus = new RibbonStatusBar() { Ribbon = ribbon };
 
             form.Controls.Add(ribbon);
 
             if (installStatusBar)
                 form.Controls.Add(ribStatus);
+            else
+                ribStatus.Dispose();
 
 
             return ribbon;

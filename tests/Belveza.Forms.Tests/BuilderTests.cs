@@ -359,8 +359,9 @@ namespace Belveza.Forms.Tests
                 var link = bm.StatusBar.ItemLinks.Single();
                 Assert.Same(btn, link.Item);
                 Assert.True(link.BeginGroup);
-                Assert.NotNull(btn.ImageOptions.SvgImage);
+                Assert.Equal("caller", btn.ImageOptions.SvgImage.Document.DocumentElement.GetAttribute("id"));
                 Assert.Equal(BarItemPaintStyle.CaptionGlyph, btn.PaintStyle);
+                Assert.Null(tb.AddButton("Save (as").ImageOptions.SvgImage);
                 var popup = new PopupMenu();
                 var item = popup.AddMenuItem(null, true);
                 Assert.Equal("New Item", item.Caption);

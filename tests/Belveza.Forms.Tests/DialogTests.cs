@@ -197,7 +197,9 @@ namespace Belveza.Forms.Tests
                     var office = Named<ListView>(f, "lvOfficeApps");
                     r.AddRange(office.Items.Cast<ListViewItem>().Select(i => i.Text + "|" + i.SubItems[1].Text + "|" + office.SmallImageList.Images.ContainsKey(i.ImageKey)));
                     r.Add("PATH=" + Named<ListView>(f, "lvEnvironmentVars").Items.Cast<ListViewItem>().Single(i => i.Text == "PATH").SubItems[1].Text);
-                    r.Add("dll " + Named<ListView>(f, "lvVersions").Items.Cast<ListViewItem>().Single(i => i.Text == "Belveza.Forms.dll").SubItems[1].Text);
+                    var versions = Named<ListView>(f, "lvVersions").Items.Cast<ListViewItem>();
+                    r.Add("dll " + versions.Single(i => i.Text == "Belveza.Forms.dll").SubItems[1].Text);
+                    r.Add("unloaded " + versions.Single(i => i.Text == "NPOI.OOXML.dll").SubItems[1].Text);
                     f.Close();
                 });
                 SystemInfoDialog.ShowInfo();
@@ -225,7 +227,8 @@ namespace Belveza.Forms.Tests
                 AssemblyName.GetAssemblyName(Path.Combine(dir, "UpdateServer.exe")).Version.ToString(),
                 "Microsoft Word|" + FileVersionInfo.GetVersionInfo(Path.Combine(dir, "UpdateServer.exe")).ProductVersion + "|True",
                 "PATH=" + Environment.GetEnvironmentVariable("PATH"),
-                "dll " + typeof(SystemInfoDialog).Assembly.GetName().Version
+                "dll " + typeof(SystemInfoDialog).Assembly.GetName().Version,
+                "unloaded " + FileVersionInfo.GetVersionInfo(Path.Combine(dir, "NPOI.OOXML.dll")).FileVersion
             }, r);
         }
 

@@ -327,6 +327,9 @@ namespace Belveza.Forms.Tests
             infos = view.TraverseRows("Sel");
             Assert.Same(records[1], Assert.Single(infos).ViewRecord);
             Assert.Null(infos[0].Row);
+
+            grid.DataSource = Customers;
+            Assert.Same(Customers[0], Assert.Single(view.TraverseRows("Id")).RowObject);
         }
 
         [Fact]
@@ -349,8 +352,7 @@ namespace Belveza.Forms.Tests
             Assert.Equal(new[] { "Bergen", "Oslo", "Rome" }, infos.Select(i => (string)i.Row["City"]).OrderBy(s => s));
             var oslo = infos.Single(i => (string)i.Row["City"] == "Oslo");
             Assert.Equal(new[] { "Region: North", "City: Oslo" }, oslo.GroupRows.Select(g => g.DisplayText));
-            Assert.False(view.IsValidRowHandle(oslo.GroupRows[0].RowHandle));
-            Assert.Equal("Region: North", view.GetGroupRowDisplayText(oslo.GroupRows[1].RowHandle));
+            Assert.Equal(new[] { "Region: North", "City: Oslo" }, oslo.GroupRows.Select(g => view.GetGroupRowDisplayText(g.RowHandle)));
         }
 
         [Fact]

@@ -231,17 +231,25 @@ namespace DevExpress.XtraBars
         protected override void RemoveItem(int index) { manager.Drop(this[index]); base.RemoveItem(index); }
     }
 
+    /// <summary>An invisible control that a bar manager puts among its form's controls.</summary>
+    public class BarDockControl : Control
+    {
+        internal BarDockControl(BarManager manager) { Manager = manager; Visible = false; Size = Size.Empty; }
+        public BarManager Manager { get; }
+    }
+
     /// <summary>
-    /// An invisible control among the form's controls; its bars become strips docked on the form,
-    /// the main menu outermost at the top and the status bar at the bottom.
+    /// A component whose bars become strips docked on its form, the main menu outermost at the top
+    /// and the status bar at the bottom.
     /// </summary>
-    public class BarManager : Control
+    public class BarManager : Component
     {
         Control form;
+        BarDockControl dock;
         Bar mainMenu, statusBar;
         int updating;
 
-        public BarManager() { Visible = false; Size = Size.Empty; Bars = new Bars(this); }
+        public BarManager() { Bars = new Bars(this); }
         public BarManager(IContainer container) : this() { container.Add(this); }
 
         public Bars Bars { get; }
@@ -254,9 +262,9 @@ namespace DevExpress.XtraBars
             set
             {
                 if (form == value) return;
-                if (form != null) { form.Controls.Remove(this); foreach (var b in Bars) Drop(b); }
+                if (form != null) { dock.Dispose(); foreach (var b in Bars) Drop(b); }
                 form = value;
-                form?.Controls.Add(this);
+                form?.Controls.Add(dock = new BarDockControl(this));
                 Sync();
             }
         }

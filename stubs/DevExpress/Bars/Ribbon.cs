@@ -91,5 +91,6 @@ namespace DevExpress.XtraBars.Ribbon
     public class RibbonStatusBar : StatusStrip
     {
         public RibbonStatusBar() { Edge.Keep(this, 1); }
+        public RibbonControl Ribbon { get; set; }
     }
 }

@@ -238,8 +238,8 @@ namespace DevExpress.XtraTab
     }
 
     /// <summary>
-    /// Tabs with a close glyph drawn in the header of each closable page; pressing it selects that
-    /// page and raises CloseButtonClick.
+    /// Tabs with a close glyph drawn in the header of each closable page; pressing it raises
+    /// CloseButtonClick with that page.
     /// </summary>
     public class XtraTabControl : TabControl, ISupportInitialize
     {
@@ -307,11 +307,19 @@ namespace DevExpress.XtraTab
                 g.Inflate(3, 3);
                 if (HasCloseGlyph(i) && g.Contains(e.Location))
                 {
-                    SelectedIndex = i;
-                    CloseButtonClick?.Invoke(this, EventArgs.Empty);
+                    CloseButtonClick?.Invoke(this, new ViewInfo.ClosePageButtonEventArgs(TabPages[i]));
                     return;
                 }
             }
         }
+    }
+}
+
+namespace DevExpress.XtraTab.ViewInfo
+{
+    public class ClosePageButtonEventArgs : EventArgs
+    {
+        public ClosePageButtonEventArgs(object page) { Page = page; }
+        public object Page { get; }
     }
 }

@@ -456,6 +456,13 @@ namespace DevExpress.XtraGrid.Views.Base
 
         internal object GetRowCellValue(int handle, GridColumn col) { return m_vals[handle][Columns.IndexOf(col)]; }
 
+        /// <summary>The named field of the row, read through its property; null without one.</summary>
+        public object GetRowCellValue(int rowHandle, string fieldName)
+        {
+            object row = GetRow(rowHandle);
+            return row == null ? null : Prop(row, fieldName)?.GetValue(row);
+        }
+
         private void Render()
         {
             var g = Grid;
